@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+
+namespace FbGroups
+{
+	public class FbComments : FbBaseObject
+	{
+		public FbComments() { }
+		public int Count { get; set; }
+		public List<FbPost> Comments { get; set; }
+
+		public static new FbComments FromData(IDictionary<string, object> data)
+		{
+			// Parse the data
+			var postObjects = new FbComments();
+			postObjects.ParseData(data);
+
+			// Parse count
+			postObjects.Count = data.GetInt32("count", 0);
+
+			// Create Comments Collection
+			postObjects.Comments = new List<FbPost>();
+
+			// Check for comments
+			if (data.ContainsKey("data"))
+			{
+				// Each comment entry is parsed as a full FbPost. The array must be a List<object>
+				// exactly, or the cast throws.
+				var comments = (List<object>)data["data"];
+
+				// Add comments
+				foreach (var d in comments)
+				{
+					// Parse comment object and add
+					FbPost comment =
+						FbPost.FromData((IDictionary<string, object>)d);
+					postObjects.Comments.Add(comment);
+				}
+			}
+
+			return postObjects;
+		}
+	}
+}

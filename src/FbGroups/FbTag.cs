@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace FbGroups
+{
+	public class FbTag : FbBaseObject
+	{
+		public FbTag() { }
+		public int Offset { get; set; }
+		public int Length { get; set; }
+
+		public static new FbTag FromData(IDictionary<string, object> data)
+		{
+			// Parse the data
+			var postObjects = new FbTag();
+			postObjects.ParseData(data);
+
+			// Parse offset and length
+			postObjects.Offset = data.GetInt32("offset", 0);
+			postObjects.Length = data.GetInt32("length", 0);
+			return postObjects;
+		}
+	}
+}

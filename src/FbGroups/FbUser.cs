@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace FbGroups
+{
+	public class FbUser : FbBaseObject
+	{
+		public FbUser() { }
+
+		public string PictureUrl
+		{
+			get
+			{
+				// Built from Id alone, so it is only meaningful after ParseData has set Id.
+				return "https://graph.facebook.com/" + Id + "/picture";
+			}
+		}
+
+		public static new FbUser FromData(IDictionary<string, object> data)
+		{
+			// Parse the data
+			var postObject = new FbUser();
+			postObject.ParseData(data);
+			return postObject;
+		}
+	}
+}

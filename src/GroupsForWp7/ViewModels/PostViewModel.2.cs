@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using FbGroups;
+using System.Collections.ObjectModel;
+using Facebook;
+using Telerik.Windows.Data;
+using System.Windows.Threading;
+
+namespace GroupsForWp7.ViewModels
+{
+    /// <summary>
+    /// Holds one post and its comments; Load fetches the post first and then its comments in
+    /// sequence.
+    /// </summary>
+    public class PostViewModel : INotifyPropertyChanged
+    {
+        public PostViewModel(string id, string title, Dispatcher dispatcher)
+        {
+            Id = id;
+            Title = title;
+			this.Dispatcher = dispatcher;
+            // isFirstLoad lets the first comment fetch clear Comments; later fetches only append.
+            isFirstLoad = true;
+            Posts = new ObservableCollection<FbPost>();
+            Comments = new ObservableCollection<FbComment>();
+            IsPostLoading = true;
+            IsCommentsLoading = true;
+        }
+
+        public bool ShowAds
+        {
+            get
+            {
+                return App.IsTrial;
+            }
+        }
+
+		public Dispatcher Dispatcher { get; private set; }
+        public String Id { get; set; }
+        public String Title { get; set; }
+        public bool HasUpdates { get; set; }
+        public bool HasMoreComments { get; set; }
+
+        bool isFirstLoad;
+
+        public ObservableCollection<FbPost> Posts { get; set; }
+        public ObservableCollection<FbComment> Comments { get; set; }
+
+        /// <summary>
+        /// Every read builds a new view over Comments, sorted by Created ascending and with
+        /// grouping by Date defined but switched off.
+        /// </summary>
+        public RadDataBoundListBoxCollectionView CommentsSource
+        {
+            get
+            {
+                var group = new GroupDescriptorCollection();
+                var descriptor = new PropertyGroupDescriptor();
+                descriptor.PropertyPath = "Date";
+                descriptor.StringComparison = StringComparison.OrdinalIgnoreCase;
+                descriptor.SortDirection = ListSortDirection.Ascending;
+                group.Add(descriptor);
+                var sorts = new SortDescriptorCollection();
+                var sort = new SortDescriptor();
+                sort.PropertyPath = "Created";
+                sort.SortDirection = ListSortDirection.Ascending;
+                sort.StringComparison = StringComparison.OrdinalIgnoreCase;
+                sorts.Add(sort);
+                var collection = new RadDataBoundListBoxCollectionView(Comments) { GroupDescriptors = group, SortDescriptors = sorts, IsGrouped = false, DeferRefresh = false };
+                return collection;
+            }
+        } 
+
+        public void Load()
+        {
+            this.IsPostLoading = true;
+            this.IsCommentsLoading = true;
+            Fb.Shared.Get(Id, ae =>
+                {
+                    var res = ae.GetResultData() as IDictionary<string, object>;
+                    var post = FbPost.FromData(res);
+                    // The loaded post replaces any earlier one, so Posts always holds at most one
+                    // item.
+                    post.Expand();
+                    this.Posts.Clear();
+                    this.Posts.Add(post);
+                    this.IsPostLoading = false;
+                    // HasUpdates is only ever set to true here, never cleared on a later load.
+                    if (post.Likes > 0)
+                    {
+                        this.HasUpdates = true;
+                        NotifyPropertyChanged("HasUpdates");
+                    }
+                    // Comments load only after the post arrives; a failed post fetch leaves both
+                    // loading flags true.
+                    this.LoadComments();
+                    NotifyPropertyChanged("IsPostLoading");
+                });
+        }
+
+        private void LoadComments()
+        {
+            Fb.Shared.Get(Id + "/comments", ae =>
+                {                    
+                    var res = ae.GetResultData() as IDictionary<string, object>;
+                    // Reading "paging" or its keys throws if the response lacks them.
+                    var paging = res["paging"] as IDictionary<string, object>;
+                    string cursor = null;
+                    string previous = null;
+                    if (paging != null)
+                    {
+                        cursor = paging["cursors"].ToString();
+                        previous = paging["previous"].ToString();
+                    }
+                    // Any cursor value sets HasMoreComments to false.
+                    if (!String.IsNullOrEmpty(cursor))
+                    {
+                        HasMoreComments = false;
+                        NotifyPropertyChanged("HasMoreComments");
+                    }
+                    var data = res["data"] as List<object>;
+                    var data2 = new List<FbComment>();
+                    foreach (var item in data)
+                    {
+                        var d = item as IDictionary<string, object>;
+                        var e = FbComment.FromData(d);
+                        data2.Add(e);
+                    }
+                    data2.Sort((a,b)=> a.Created.CompareTo(b.Created));
+                    Dispatcher.BeginInvoke(() =>
+                        {
+                            // After the first load Comments is not cleared, so a refresh appends
+                            // the returned comments again.
+                            if (isFirstLoad) this.Comments.Clear();
+                            foreach (var item in data2)
+                            {
+                                this.Comments.Add(item);
+                            }
+                        });
+                    // These flags change on the callback thread before the queued Dispatcher
+                    // update above has run.
+                    isFirstLoad = false;
+                    IsCommentsLoading = false;
+                    NotifyPropertyChanged("IsCommentsLoading");
+                    NotifyPropertyChanged("Comments");
+
+					// More than 12 comments raises a change for "ScrollListViewToEnd", which lets
+					// the view scroll to the newest comment.
+					if (data2.Count > 12)
+					{
+						NotifyPropertyChanged("ScrollListViewToEnd");
+					}
+                });
+        }
+
+		public event Action<string> ScrollListViewToIndex;
+			
+
+        // Loading property
+        public bool IsPostLoading { get; set; }
+        public bool IsCommentsLoading { get; set; }
+        public void ChangePostLoading(bool loading)
+        {
+            this.IsPostLoading = loading;
+            NotifyPropertyChanged("IsPostLoading");
+        }
+        /// <summary>
+        /// Unlike ChangePostLoading, this sets both flags but raises no change notification.
+        /// </summary>
+        public void SetPostLoading(bool loading)
+        {
+            IsCommentsLoading = loading;
+            IsPostLoading = loading;
+          
+        }
+        public void ChangeCommentsLoading(bool loading)
+        {
+            this.IsCommentsLoading = loading;
+            NotifyPropertyChanged("IsCommentsLoading");
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        private void NotifyPropertyChanged(String propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (null != handler)
+            {
+                Dispatcher.BeginInvoke(() => handler(this, new PropertyChangedEventArgs(propertyName)));
+            }
+        }
+    }
+}

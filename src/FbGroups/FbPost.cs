@@ -141,6 +141,23 @@ namespace FbGroups
             }
         }
 
+        /// <summary>
+        /// Fills in what a post may lack, so that the post page can read it: empty likes and
+        /// comments (count 0) where the post had none.
+        /// </summary>
+        public void Expand()
+        {
+            if (Likes == null)
+            {
+                Likes = new FbLikes { Likes = new List<FbUser>() };
+            }
+
+            if (Comments == null)
+            {
+                Comments = new FbComments { Comments = new List<FbPost>() };
+            }
+        }
+
         public static FbPost FromData(IDictionary<string, object> data)
         {
             var ret = new FbPost();

@@ -8,6 +8,7 @@ using System.Windows.Navigation;
 using System.Windows.Threading;
 using System.IO.IsolatedStorage;
 using System.IO;
+using System.Net;
 using ServiceStack.Text;
 
 namespace GroupsForWp7

@@ -13,7 +13,7 @@ namespace GroupsForWp7.ViewModels
     /// Holds one post and its comments; Load fetches the post first and then its comments in
     /// sequence.
     /// </summary>
-    public class PostViewModel : INotifyPropertyChanged
+    public partial class PostViewModel : INotifyPropertyChanged
     {
         public PostViewModel(string id, string title, Dispatcher dispatcher)
         {
@@ -23,7 +23,7 @@ namespace GroupsForWp7.ViewModels
             // isFirstLoad lets the first comment fetch clear Comments; later fetches only append.
             isFirstLoad = true;
             Posts = new ObservableCollection<FbPost>();
-            Comments = new ObservableCollection<FbComment>();
+            Comments = new ObservableCollection<FbPost>();
             IsPostLoading = true;
             IsCommentsLoading = true;
         }
@@ -45,10 +45,9 @@ namespace GroupsForWp7.ViewModels
         bool isFirstLoad;
 
         public ObservableCollection<FbPost> Posts { get; set; }
-        public ObservableCollection<FbComment> Comments { get; set; }
 
         /// <summary>
-        /// Every read builds a new view over Comments, sorted by Created ascending and with
+        /// Every read builds a new view over Comments, sorted by CreatedTime ascending and with
         /// grouping by Date defined but switched off.
         /// </summary>
         public RadDataBoundListBoxCollectionView CommentsSource
@@ -63,7 +62,7 @@ namespace GroupsForWp7.ViewModels
                 group.Add(descriptor);
                 var sorts = new SortDescriptorCollection();
                 var sort = new SortDescriptor();
-                sort.PropertyPath = "Created";
+                sort.PropertyPath = "CreatedTime";
                 sort.SortDirection = ListSortDirection.Ascending;
                 sort.StringComparison = StringComparison.OrdinalIgnoreCase;
                 sorts.Add(sort);
@@ -83,11 +82,12 @@ namespace GroupsForWp7.ViewModels
                     // The loaded post replaces any earlier one, so Posts always holds at most one
                     // item.
                     post.Expand();
+                    this.Post = post;
                     this.Posts.Clear();
                     this.Posts.Add(post);
                     this.IsPostLoading = false;
                     // HasUpdates is only ever set to true here, never cleared on a later load.
-                    if (post.Likes > 0)
+                    if (post.Likes.Count > 0)
                     {
                         this.HasUpdates = true;
                         NotifyPropertyChanged("HasUpdates");
@@ -120,14 +120,14 @@ namespace GroupsForWp7.ViewModels
                         NotifyPropertyChanged("HasMoreComments");
                     }
                     var data = res["data"] as List<object>;
-                    var data2 = new List<FbComment>();
+                    var data2 = new List<FbPost>();
                     foreach (var item in data)
                     {
                         var d = item as IDictionary<string, object>;
-                        var e = FbComment.FromData(d);
+                        var e = FbPost.FromData(d);
                         data2.Add(e);
                     }
-                    data2.Sort((a,b)=> a.Created.CompareTo(b.Created));
+                    data2.Sort((a,b)=> Nullable.Compare(a.CreatedTime, b.CreatedTime));
                     Dispatcher.BeginInvoke(() =>
                         {
                             // After the first load Comments is not cleared, so a refresh appends

@@ -142,8 +142,10 @@ namespace GroupsForWp7
 			//Setup Auth required
 			Fb.Shared.AuthRequired += () =>
 			{
-				// AuthRequired may be raised off the UI thread, so navigation is marshalled
+				// The refused token counts as expired, so Login shows the dialog instead of going
+				// back. AuthRequired may be raised off the UI thread, so navigation is marshalled
 				// through the dispatcher.
+				Fb.Shared.AccessTokenExpires = DateTime.MinValue;
 				RootFrame.Dispatcher.BeginInvoke(
 					() =>
 					RootFrame.Navigate(

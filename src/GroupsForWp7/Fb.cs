@@ -89,9 +89,10 @@ namespace GroupsForWp7
                 }
                 handler(e);
             };
-            // In this method the handler is attached only after PostAsync starts.
-            client.PostAsync(path, parameters);
+            // The handler is attached before the call starts so the completion event cannot be
+            // missed.
             client.PostCompleted += completed;
+            client.PostAsync(path, parameters);
 
         }
     }

@@ -192,7 +192,9 @@ namespace GroupsForWp7
         }
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-
+            IsolatedStorageSettings appSettings = IsolatedStorageSettings.ApplicationSettings;
+            appSettings["use_caching"] = chkCaching.IsChecked == true;
+            appSettings.Save();
         }
 
         private void wbLogout_NavigationFailed(object sender, NavigationFailedEventArgs e)

@@ -167,7 +167,7 @@ namespace Microsoft.Phone
             if (e is CheckBox) return (((CheckBox)e).IsChecked == true ? "[x] " : "[ ] ") + ((CheckBox)e).Content;
             if (e is Button) return "[" + ((Button)e).Content + "]";
             if (e is Image) return ((Image)e).Source == null ? null : "image: " + ((Image)e).Source;
-            if (e is WebBrowser) return "browser: " + ((WebBrowser)e).Source;
+            if (e is WebBrowser) return ((WebBrowser)e).Source == null ? null : "browser: " + ((WebBrowser)e).Source;
             if (e is AdControl) return "[ad]";
             if (e is ProgressBar) return "[loading]";
             var pivot = e as Pivot;
@@ -178,7 +178,7 @@ namespace Microsoft.Phone
             var list = e as ListBox;
             if (list != null)
             {
-                return string.Join("\n", Items(list).Select((item, i) => "  " + i + ": " + (list.ItemTemplate == null ? item.ToString()
+                return string.Join("\n", Items(list).Select((item, i) => "  " + list.Name + " " + i + ": " + (list.ItemTemplate == null ? item.ToString()
                     : string.Join(" | ", Visible(XamlReader.Instantiate(list.ItemTemplate, item, list)).Select(Show).Where(s => !string.IsNullOrEmpty(s))))));
             }
             return null;
@@ -202,57 +202,53 @@ namespace Microsoft.Phone
             return Visible(Page).OfType<WebBrowser>().FirstOrDefault(b => b.Waiting != null);
         }
 
+        // Finds what the command acts on; a command that names nothing shown is refused before the app runs.
         static void Command(string line)
         {
             var words = line.Split(new[] { ' ' }, 2);
             var argument = words.Length > 1 ? words[1] : "";
-            var browser = WaitingBrowser();
-            if (Dialog != null)
+            Action act;
+            try
             {
-                if (Dialog.Answer(words[0], argument)) Dialog = null;
+                act = Resolve(words[0], argument);
             }
-            else if (browser != null && (line == "ok" || line == "cancel"))
+            catch (Exception)
             {
-                browser.Answer(line == "ok");
+                act = null;
             }
-            else if (words[0] == "back")
-            {
-                PhoneApplicationFrame.Root.GoBack();
-            }
-            else if (words[0] == "bar")
-            {
-                Page.ApplicationBar.Buttons.Cast<ApplicationBarIconButton>().First(b => b.Text == argument).RaiseClick();
-            }
-            else if (words[0] == "pivot")
-            {
-                Visible(Page).OfType<Pivot>().First().SelectedIndex = int.Parse(argument);
-            }
-            else if (words[0] == "tap")
-            {
-                Tap(argument.Split(' '));
-            }
-            else
-            {
-                Out.WriteLine("? tap NAME [I [TYPE]], bar TEXT, pivot I, type TEXT, ok, cancel, photo PATH, back");
-            }
+            if (act == null) Out.WriteLine("? tap NAME [I [TYPE]], bar TEXT, pivot I, type TEXT, ok, cancel, photo PATH, back: on what is shown");
+            else act();
         }
 
-        static void Tap(string[] args)
+        static Action Resolve(string command, string argument)
         {
-            var element = Visible(Page).FirstOrDefault(e => e.Name == args[0]
-                || (e is Button || e is CheckBox) && Equals(((ContentControl)e).Content, args[0]));
+            var browser = WaitingBrowser();
+            if (Dialog != null) return () => { if (Dialog.Answer(command, argument)) Dialog = null; };
+            if (browser != null && (command == "ok" || command == "cancel")) return () => browser.Answer(command == "ok");
+            if (command == "back") return () => PhoneApplicationFrame.Root.GoBack();
+            if (command == "bar") return Page.ApplicationBar.Buttons.Cast<ApplicationBarIconButton>().First(b => b.Text == argument).RaiseClick;
+            if (command == "pivot")
+            {
+                var pivot = Visible(Page).OfType<Pivot>().First();
+                var index = int.Parse(argument);
+                return index < pivot.Items.Count ? () => pivot.SelectedIndex = index : (Action)null;
+            }
+            if (command != "tap") return null;
+            var args = argument.Split(' ');
+            var element = Visible(Page).FirstOrDefault(e => (e is Button || e is CheckBox) && Equals(((ContentControl)e).Content, argument))
+                ?? Visible(Page).First(e => e.Name == args[0]);
             var list = element as ListBox;
             if (list != null && args.Length > 1)
             {
                 var item = Items(list).ElementAt(int.Parse(args[1]));
                 var container = XamlReader.Instantiate(list.ItemTemplate, item, list);
-                if (args.Length > 2) Visible(container).First(e => e.GetType().Name == args[2] && e.HasTap).RaiseTap();
-                else list.TapItem(item, container);
+                if (args.Length > 2) return Visible(container).First(e => e.GetType().Name == args[2] && e.HasTap).RaiseTap;
+                return () => list.TapItem(item, container);
             }
-            else if (element is CheckBox) ((CheckBox)element).IsChecked = ((CheckBox)element).IsChecked != true;
-            else if (element is Button) ((Button)element).RaiseClick();
-            else if (element != null) element.RaiseTap();
-            else Out.WriteLine("? nothing shown is named " + args[0]);
+            var checkBox = element as CheckBox;
+            if (checkBox != null) return () => checkBox.IsChecked = checkBox.IsChecked != true;
+            if (element is Button) return ((Button)element).RaiseClick;
+            return element.RaiseTap;
         }
     }
 }

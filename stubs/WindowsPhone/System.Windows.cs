@@ -123,7 +123,7 @@ namespace System.Windows
         // Modal, as on the phone: it waits on the console for ok or cancel.
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
-            ConsolePhone.Out.WriteLine("message: " + caption + ": " + messageBoxText + " (ok" + (button == MessageBoxButton.OKCancel ? ", cancel)" : ")"));
+            ConsolePhone.Out.WriteLine("message: " + (caption == "" ? "" : caption + ": ") + messageBoxText + " (ok" + (button == MessageBoxButton.OKCancel ? ", cancel)" : ")"));
             string line;
             while ((line = ConsolePhone.ReadLine()) != null && line != "ok" && line != "cancel") { }
             return line == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel;

@@ -74,8 +74,12 @@ namespace Microsoft.Phone
                 if (attribute.IsNamespaceDeclaration || name.Contains('.')) continue;
                 if (attribute.Name == X + "Name")
                 {
-                    ((FrameworkElement)target).Name = value;
-                    ((FrameworkElement)component).Names[value] = target;
+                    // As on the phone, FindName finds no application bar button.
+                    if (target is FrameworkElement)
+                    {
+                        ((FrameworkElement)target).Name = value;
+                        ((FrameworkElement)component).Names[value] = target;
+                    }
                     continue;
                 }
                 var evt = type.GetEvent(name);

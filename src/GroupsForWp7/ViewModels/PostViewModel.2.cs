@@ -20,7 +20,6 @@ namespace GroupsForWp7.ViewModels
             Id = id;
             Title = title;
 			this.Dispatcher = dispatcher;
-            // isFirstLoad lets the first comment fetch clear Comments; later fetches only append.
             isFirstLoad = true;
             Posts = new ObservableCollection<FbPost>();
             Comments = new ObservableCollection<FbPost>();
@@ -130,9 +129,8 @@ namespace GroupsForWp7.ViewModels
                     data2.Sort((a,b)=> Nullable.Compare(a.CreatedTime, b.CreatedTime));
                     Dispatcher.BeginInvoke(() =>
                         {
-                            // After the first load Comments is not cleared, so a refresh appends
-                            // the returned comments again.
-                            if (isFirstLoad) this.Comments.Clear();
+                            // Every load replaces the comments, so each shows once.
+                            this.Comments.Clear();
                             foreach (var item in data2)
                             {
                                 this.Comments.Add(item);

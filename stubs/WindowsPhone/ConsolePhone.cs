@@ -72,7 +72,8 @@ namespace Microsoft.Phone
             return line;
         }
 
-        public static int Run(Type appType, TextReader commands, TextWriter screen)
+        // Starts the app at the manifest's page, or at the start address given, as a tile or a toast does.
+        public static int Run(Type appType, string start, TextReader commands, TextWriter screen)
         {
             input = commands;
             Out = screen;
@@ -81,8 +82,8 @@ namespace Microsoft.Phone
                 appType.GetConstructor(Type.EmptyTypes).Invoke(BindingFlags.DoNotWrapExceptions, null, null, null);
                 PhoneApplicationService.Current.Launch();
                 var manifest = XElement.Load(appType.Assembly.GetManifestResourceStream("WMAppManifest.xml"));
-                var start = (string)manifest.Descendants("DefaultTask").First().Attribute("NavigationPage");
-                PhoneApplicationFrame.Root.Navigate(new Uri("/" + start, UriKind.Relative));
+                start = start ?? "/" + (string)manifest.Descendants("DefaultTask").First().Attribute("NavigationPage");
+                PhoneApplicationFrame.Root.Navigate(new Uri(start, UriKind.Relative));
             });
             while (!crashed)
             {
@@ -184,8 +185,9 @@ namespace Microsoft.Phone
             return null;
         }
 
-        static void PrintScreen()
+        internal static void PrintScreen()
         {
+            if (Page == null) return;
             Out.WriteLine("== " + Page.XamlName);
             foreach (var text in Visible(Page).Select(Show).Where(s => !string.IsNullOrEmpty(s))) Out.WriteLine(text);
             if (Page.ApplicationBar != null)

@@ -120,9 +120,10 @@ namespace System.Windows
             return Show(messageBoxText, "", MessageBoxButton.OK);
         }
 
-        // Modal, as on the phone: it waits on the console for ok or cancel.
+        // Modal, as on the phone: shown over the page, it waits on the console for ok or cancel.
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
+            ConsolePhone.PrintScreen();
             ConsolePhone.Out.WriteLine("message: " + (caption == "" ? "" : caption + ": ") + messageBoxText + " (ok" + (button == MessageBoxButton.OKCancel ? ", cancel)" : ")"));
             string line;
             while ((line = ConsolePhone.ReadLine()) != null && line != "ok" && line != "cancel") { }

@@ -29,10 +29,10 @@ namespace GroupsForWp7.Tests
             using var process = Process.Start(StartInfo(start));
             process.StandardInput.Write(string.Join("\n", commands) + (commands.Length > 0 ? "\n" : ""));
             process.StandardInput.Close();
-            var output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0, output);
-            return output;
+            var output = process.StandardOutput.ReadToEndAsync();
+            if (!process.WaitForExit(60000)) process.Kill();
+            Assert.True(process.ExitCode == 0, output.Result);
+            return output.Result;
         }
 
         // Starts the phone and answers each command with the screen that follows it, up to its bar line.

@@ -420,7 +420,7 @@ namespace Microsoft.Phone.Tasks
         {
             ConsolePhone.Dialog = new ConsoleDialog("photo chooser (photo PATH, cancel)", (command, argument) =>
             {
-                if (command != "photo" && command != "cancel") return false;
+                if (command != "photo" && command != "cancel" || command == "photo" && !File.Exists(argument)) return false;
                 var result = new PhotoResult { TaskResult = command == "photo" ? TaskResult.OK : TaskResult.Cancel };
                 if (command == "photo") result.ChosenPhoto = new MemoryStream(File.ReadAllBytes(argument));
                 if (Completed != null) Completed(this, result);

@@ -37,6 +37,7 @@ namespace Microsoft.Phone
     public static class ConsolePhone
     {
         static int requests;
+        static int poolThreadsAtStart;
         static bool crashed;
         static TextReader input;
 
@@ -77,6 +78,7 @@ namespace Microsoft.Phone
         {
             input = commands;
             Out = screen;
+            poolThreadsAtStart = BusyPoolThreads();
             Guard(() =>
             {
                 appType.GetConstructor(Type.EmptyTypes).Invoke(BindingFlags.DoNotWrapExceptions, null, null, null);
@@ -118,7 +120,15 @@ namespace Microsoft.Phone
             }
         }
 
-        // Idle: nothing queued on the dispatcher or the thread pool, no request in flight, for a while.
+        static int BusyPoolThreads()
+        {
+            int max, available, io;
+            ThreadPool.GetMaxThreads(out max, out io);
+            ThreadPool.GetAvailableThreads(out available, out io);
+            return max - available;
+        }
+
+        // Idle: nothing queued on the dispatcher or the thread pool, or running there, and no request in flight, for a while.
         static void RunUntilIdle()
         {
             int quiet = 0;
@@ -132,7 +142,8 @@ namespace Microsoft.Phone
                     quiet = 0;
                     continue;
                 }
-                bool busy = requests > 0 || ThreadPool.PendingWorkItemCount > 0 || ThreadPool.CompletedWorkItemCount != completed;
+                bool busy = requests > 0 || ThreadPool.PendingWorkItemCount > 0 || BusyPoolThreads() > poolThreadsAtStart
+                    || ThreadPool.CompletedWorkItemCount != completed;
                 completed = ThreadPool.CompletedWorkItemCount;
                 quiet = busy ? 0 : quiet + 1;
                 Thread.Sleep(10);

@@ -28,26 +28,19 @@ namespace Facebook
         {
             this.value = value;
         }
-
-        public byte[] GetValue()
-        {
-            return value;
-        }
     }
 
     public class FacebookApiEventArgs : EventArgs
     {
         readonly object result;
 
-        public FacebookApiEventArgs(Exception error, object result, object userState)
+        public FacebookApiEventArgs(Exception error, object result)
         {
             Error = error;
             this.result = result;
-            UserState = userState;
         }
 
         public Exception Error { get; private set; }
-        public object UserState { get; private set; }
 
         public object GetResultData()
         {
@@ -70,15 +63,15 @@ namespace Facebook
 
         public void GetAsync(string path, IDictionary<string, object> parameters, object userState)
         {
-            Answer("GET", path, parameters, userState);
+            Answer("GET", path, parameters);
         }
 
         public void PostAsync(string path, IDictionary<string, object> parameters)
         {
-            Answer("POST", path, parameters, null);
+            Answer("POST", path, parameters);
         }
 
-        void Answer(string method, string path, IDictionary<string, object> parameters, object userState)
+        void Answer(string method, string path, IDictionary<string, object> parameters)
         {
             ConsolePhone.BeginRequest();
             ThreadPool.QueueUserWorkItem(_ =>
@@ -88,11 +81,11 @@ namespace Facebook
                     FacebookApiEventArgs args;
                     try
                     {
-                        args = new FacebookApiEventArgs(null, FacebookServer.Request(accessToken, method, path, parameters ?? new Dictionary<string, object>()), userState);
+                        args = new FacebookApiEventArgs(null, FacebookServer.Request(accessToken, method, path, parameters ?? new Dictionary<string, object>()));
                     }
                     catch (FacebookApiException e)
                     {
-                        args = new FacebookApiEventArgs(e, null, userState);
+                        args = new FacebookApiEventArgs(e, null);
                     }
                     var completed = method == "GET" ? GetCompleted : PostCompleted;
                     if (completed != null) completed(this, args);

@@ -15,7 +15,8 @@ namespace Facebook
 
         static Dictionary<string, object> Section(string name)
         {
-            return graph.ContainsKey(name) ? (Dictionary<string, object>)graph[name] : new Dictionary<string, object>();
+            if (!graph.ContainsKey(name)) graph[name] = new Dictionary<string, object>();
+            return (Dictionary<string, object>)graph[name];
         }
 
         static Dictionary<string, object> Load()

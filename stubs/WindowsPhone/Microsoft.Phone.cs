@@ -111,7 +111,6 @@ namespace System.Windows.Navigation
     public class NavigationFailedEventArgs : EventArgs
     {
         public Uri Uri { get; internal set; }
-        public bool Handled { get; set; }
     }
 
     public class NavigationContext
@@ -376,7 +375,7 @@ namespace Microsoft.Phone.Shell
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum MarketplaceContentType { Applications, Music }
+    public enum MarketplaceContentType { Applications }
     public enum TaskResult { None, OK, Cancel }
 
     public class MarketplaceDetailTask

@@ -176,12 +176,7 @@ namespace System.Windows.Media.Imaging
 {
     public class BitmapImage : Media.ImageSource
     {
-        public BitmapImage(Uri uriSource)
-        {
-            UriSource = uriSource;
-        }
-
-        public Uri UriSource { get; set; }
+        public BitmapImage(Uri uriSource) { }
     }
 }
 

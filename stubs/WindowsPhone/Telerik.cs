@@ -77,12 +77,8 @@ namespace Telerik.Windows.Data
 
     public class RadDataBoundListBoxCollectionView
     {
-        public RadDataBoundListBoxCollectionView(IEnumerable source)
-        {
-            Source = source;
-        }
+        public RadDataBoundListBoxCollectionView(IEnumerable source) { }
 
-        public IEnumerable Source { get; private set; }
         public GroupDescriptorCollection GroupDescriptors { get; set; }
         public SortDescriptorCollection SortDescriptors { get; set; }
         public bool IsGrouped { get; set; }
@@ -92,10 +88,7 @@ namespace Telerik.Windows.Data
 
 namespace Microsoft.Advertising
 {
-    public class AdErrorEventArgs : EventArgs
-    {
-        public Exception Error { get; internal set; }
-    }
+    public class AdErrorEventArgs : EventArgs { }
 }
 
 namespace Microsoft.Advertising.Mobile.UI

@@ -27,11 +27,11 @@ namespace GroupsForWp7
         {
             this.DataContext = viewModel;
 
-            // When the check fails, removing the back entry keeps the user from returning to this
-            // page with no valid login.
+            // When the check fails, removing this page's back entry once the login page is shown
+            // keeps the user from returning to this page with no valid login.
             if (!Utility.Shared.CheckFbAuth(NavigationService))
             {
-                NavigationService.RemoveBackEntry();
+                NavigationService.Navigated += RemoveBackEntry;
                 return;
             }
 
@@ -94,6 +94,12 @@ namespace GroupsForWp7
                     appSettings.Save();
                 }
             }
+        }
+
+        private void RemoveBackEntry(object sender, NavigationEventArgs e)
+        {
+            NavigationService.Navigated -= RemoveBackEntry;
+            NavigationService.RemoveBackEntry();
         }
 
         private void listGroups_SelectionChanged(object sender, SelectionChangedEventArgs e)

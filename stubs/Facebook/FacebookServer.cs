@@ -186,13 +186,15 @@ namespace Facebook
                     if (method == "GET" && edge == "comments")
                     {
                         var comments = Comments(post).ToList();
-                        var before = comments.Count > 0 ? (string)comments[0]["id"] : "";
                         var answer = Data(comments);
-                        answer["paging"] = new Dictionary<string, object>
+                        // All comments come as the first page: paging has no previous link, and no comments give no paging.
+                        if (comments.Count > 0)
                         {
-                            { "cursors", new Dictionary<string, object> { { "before", before }, { "after", comments.Count > 0 ? comments.Last()["id"] : "" } } },
-                            { "previous", "https://graph.facebook.com/" + id + "/comments?before=" + before }
-                        };
+                            answer["paging"] = new Dictionary<string, object>
+                            {
+                                { "cursors", new Dictionary<string, object> { { "before", comments[0]["id"] }, { "after", comments.Last()["id"] } } }
+                            };
+                        }
                         return answer;
                     }
                     if (method == "POST" && edge == "comments")

@@ -130,6 +130,12 @@ namespace System.Windows.Navigation
         public Uri CurrentSource { get { return frame.CurrentSource; } }
         public bool CanGoBack { get { return frame.CanGoBack; } }
 
+        public event EventHandler<NavigationEventArgs> Navigated
+        {
+            add { frame.Navigated += value; }
+            remove { frame.Navigated -= value; }
+        }
+
         public bool Navigate(Uri source)
         {
             return frame.Navigate(source);
@@ -208,7 +214,8 @@ namespace Microsoft.Phone.Controls
 
         public void RemoveBackEntry()
         {
-            if (backStack.Count > 0) backStack.Pop();
+            if (backStack.Count == 0) throw new InvalidOperationException("The back stack is empty.");
+            backStack.Pop();
         }
 
         void Open(Uri source)

@@ -12,6 +12,9 @@ namespace GroupsForWp7.Tests
             Assert.StartsWith("== Login.xaml", screen);
             Assert.Contains("browser: https://www.facebook.com/dialog/oauth?", screen);
             Assert.Contains("dialog: Facebook login (ok, cancel)", screen);
+
+            // Groups, which sent the user here, is off the back stack: Back closes the app.
+            Assert.EndsWith("> back\n", new Phone().Run("back"));
         }
 
         [Fact]

@@ -82,8 +82,11 @@ namespace GroupsForWp7.ViewModels
                     // item.
                     post.Expand();
                     this.Post = post;
-                    this.Posts.Clear();
-                    this.Posts.Add(post);
+                    Dispatcher.BeginInvoke(() =>
+                        {
+                            this.Posts.Clear();
+                            this.Posts.Add(post);
+                        });
                     this.IsPostLoading = false;
                     // HasUpdates is only ever set to true here, never cleared on a later load.
                     if (post.Likes.Count > 0)
@@ -103,14 +106,15 @@ namespace GroupsForWp7.ViewModels
             Fb.Shared.Get(Id + "/comments", ae =>
                 {                    
                     var res = ae.GetResultData() as IDictionary<string, object>;
-                    // Reading "paging" or its keys throws if the response lacks them.
-                    var paging = res["paging"] as IDictionary<string, object>;
+                    // "paging" and its keys are each optional: the first page has no previous link,
+                    // and a post without comments has no paging.
+                    var paging = res.GetValue<IDictionary<string, object>>("paging");
                     string cursor = null;
                     string previous = null;
                     if (paging != null)
                     {
-                        cursor = paging["cursors"].ToString();
-                        previous = paging["previous"].ToString();
+                        cursor = Convert.ToString(paging.GetValue<object>("cursors"));
+                        previous = paging.GetString("previous");
                     }
                     // Any cursor value sets HasMoreComments to false.
                     if (!String.IsNullOrEmpty(cursor))

@@ -93,9 +93,12 @@ namespace FbGroups
 			{
 				int result = defaultValue;
 
-				// When the key exists but parsing fails, TryParse leaves 0 in result, not
-				// defaultValue. A null value throws on ToString.
-				int.TryParse(data[key].ToString(), out result);
+				// When the key exists but parsing fails, defaultValue is returned. A null value
+				// throws on ToString.
+				if (!int.TryParse(data[key].ToString(), out result))
+				{
+					result = defaultValue;
+				}
 
 				return result;
 			}
@@ -113,8 +116,11 @@ namespace FbGroups
 			{
 				bool result = defaultValue;
 
-				// When parsing fails, TryParse leaves false in result, not defaultValue.
-				bool.TryParse(data[key].ToString(), out result);
+				// When parsing fails, defaultValue is returned.
+				if (!bool.TryParse(data[key].ToString(), out result))
+				{
+					result = defaultValue;
+				}
 
 				return result;
 			}

@@ -131,6 +131,7 @@ namespace GroupsForWp7
 
 					// Get the bytes from the image
 					myMedia.SetValue(ReadFully(r.ChosenPhoto));
+					r.ChosenPhoto.Dispose();
 
 					// Let the user know a post is being created, not in feed yet
 					viewModel.SetFeedLoading(true);

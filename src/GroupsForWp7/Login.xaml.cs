@@ -122,7 +122,7 @@ namespace GroupsForWp7
                 if (!String.IsNullOrEmpty(redirect))
                 {
                     // A non-empty redirect takes precedence over the default groups page.
-                    NavigationService.Navigate(new Uri(redirect));
+                    NavigationService.Navigate(new Uri(redirect, UriKind.Relative));
                 }
                 else
                 {

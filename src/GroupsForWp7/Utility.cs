@@ -35,11 +35,11 @@ namespace GroupsForWp7
         {
             if (!Fb.Shared.IsAuthOk())
             {
-                // The encoded current address is computed, but navigation goes to the login page
-                // without a redirect parameter.
+                // The encoded current address goes to the login page as its redirect, so the user
+                // comes back here after logging in.
                 string currentUrl = navService.CurrentSource.ToString();
                 string encUrl = HttpUtility.UrlEncode(currentUrl);
-                Uri redirectUri = new Uri("/Login.xaml", UriKind.Relative);
+                Uri redirectUri = new Uri("/Login.xaml?redirect=" + encUrl, UriKind.Relative);
                 navService.Navigate(redirectUri);
                 return false;
             }

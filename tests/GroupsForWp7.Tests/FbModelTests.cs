@@ -66,8 +66,8 @@ namespace GroupsForWp7.Tests
             var data = Obj("n", "x", "b", "yes", "l", 5L, "d", "not a date");
 
             Assert.Equal(-1, data.GetInt32("missing"));
-            Assert.Equal(0, data.GetInt32("n", 9));
-            Assert.False(data.GetBool("b", true));
+            Assert.Equal(9, data.GetInt32("n", 9));
+            Assert.True(data.GetBool("b", true));
             Assert.True(data.GetBool("missing", true));
             Assert.Equal(4, data.GetValue("l", 4));
             Assert.Null(data.GetDateTime("d"));

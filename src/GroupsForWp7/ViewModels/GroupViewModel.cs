@@ -60,7 +60,7 @@ namespace GroupsForWp7.ViewModels
             ThreadPool.QueueUserWorkItem((obj) =>
             {
                 // load cache first
-                var cachedFeed = Utility.LoadCached<List<FbPost>>(Id.Replace("_","AAA"));
+                var cachedFeed = Utility.Shared.UseCaching ? Utility.LoadCached<List<FbPost>>(Id.Replace("_","AAA")) : null;
                 if (cachedFeed != null)
                 {
                     Dispatcher.BeginInvoke(() =>
@@ -95,7 +95,10 @@ namespace GroupsForWp7.ViewModels
                     });
 
                     // save cache
-                    Utility.SaveCache<List<FbPost>>(Id.Replace("_", "AAA"), feedItems);
+                    if (Utility.Shared.UseCaching)
+                    {
+                        Utility.SaveCache<List<FbPost>>(Id.Replace("_", "AAA"), feedItems);
+                    }
                     IsFeedLoading = false;
                     NotifyPropertyChanged("IsFeedLoading");
                 }, null);

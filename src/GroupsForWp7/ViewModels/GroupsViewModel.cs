@@ -17,7 +17,7 @@ namespace GroupsForWp7.ViewModels
         public GroupsViewModel(Dispatcher dispatcher)
         {
             this.Dispatcher = dispatcher;
-            // IsLoading begins true and is cleared only after a successful online fetch.
+            // IsLoading begins true and is cleared once the online fetch has answered.
             this.IsLoading = true;
             this.Groups = new ObservableCollection<FbGroup>();
         }
@@ -53,7 +53,7 @@ namespace GroupsForWp7.ViewModels
         {
             var UseCache = Utility.Shared.UseCaching;
             // load any cached feeds first
-            var cachedGroups = Utility.LoadCached<List<FbGroup>>("megroups");
+            var cachedGroups = UseCache ? Utility.LoadCached<List<FbGroup>>("megroups") : null;
             if (cachedGroups != null)
             {
                 // Both lists sort by BookmarkOrder ascending, so groups without one (-1) come
@@ -70,13 +70,19 @@ namespace GroupsForWp7.ViewModels
                         }
                     });
             }            
-            // The online result replaces the cached list; if that result lacks "data" the loop
-            // throws and IsLoading never turns false.
+            // The online result replaces the cached list; an error or a result without "data"
+            // keeps the cached list.
             Fb.Shared.Get("me/groups", ae =>
             {
-                var res = ae.GetResultData() as IDictionary<string, object>;                
+                var res = ae.Error == null ? ae.GetResultData() as IDictionary<string, object> : null;
 
-                var data = res["data"] as List<object>;
+                var data = res != null ? res.GetValue<List<object>>("data") : null;
+                if (data == null)
+                {
+                    this.IsLoading = false;
+                    NotifyPropertyChanged("IsLoading");
+                    return;
+                }
                 var data2 = new List<FbGroup>();
                 foreach (var item in data)
                 {
@@ -96,8 +102,11 @@ namespace GroupsForWp7.ViewModels
 
                 // cache the results                
                 var UseCache2 = Utility.Shared.UseCaching;
-                // The fresh list overwrites the cache, even when UseCaching is false.
-                Utility.SaveCache<List<FbGroup>>("megroups", data2);
+                // The fresh list overwrites the cache only when UseCaching is true.
+                if (UseCache2)
+                {
+                    Utility.SaveCache<List<FbGroup>>("megroups", data2);
+                }
 
                 this.IsLoading = false;
                 NotifyPropertyChanged("IsLoading");

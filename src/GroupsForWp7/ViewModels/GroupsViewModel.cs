@@ -40,9 +40,9 @@ namespace GroupsForWp7.ViewModels
             get
             {
                 var asm = System.Reflection.Assembly.GetExecutingAssembly();
-                var AssemblyFullName = asm.FullName;
+                var assemblyFullName = asm.FullName;
                 // gets something like : Version=1.5.0.0
-                string version = AssemblyFullName.Split('=')[1];
+                string version = assemblyFullName.Split('=')[1];
                 // so we drop out the second half of the array
                 version = version.Split(',')[0];
                 return version;
@@ -51,9 +51,8 @@ namespace GroupsForWp7.ViewModels
 
         public void LoadGroups()
         {
-            var UseCache = Utility.Shared.UseCaching;
             // load any cached feeds first
-            var cachedGroups = UseCache ? Utility.LoadCached<List<FbGroup>>("megroups") : null;
+            var cachedGroups = Utility.Shared.UseCaching ? Utility.LoadCached<List<FbGroup>>("megroups") : null;
             if (cachedGroups != null)
             {
                 // Both lists sort by BookmarkOrder ascending, so groups without one (-1) come
@@ -83,29 +82,26 @@ namespace GroupsForWp7.ViewModels
                     NotifyPropertyChanged("IsLoading");
                     return;
                 }
-                var data2 = new List<FbGroup>();
+                var groups = new List<FbGroup>();
                 foreach (var item in data)
                 {
-                    var d = item as IDictionary<string, object>;
-                    var e = FbGroup.FromData(d);
-                    data2.Add(e);
+                    groups.Add(FbGroup.FromData(item as IDictionary<string, object>));
                 }
-                data2.Sort((a, b) => a.BookmarkOrder.CompareTo(b.BookmarkOrder));
+                groups.Sort((a, b) => a.BookmarkOrder.CompareTo(b.BookmarkOrder));
                 Dispatcher.BeginInvoke(() =>
                     {
                         this.Groups.Clear();
-                        foreach (var grp in data2)
+                        foreach (var grp in groups)
                         {
                             this.Groups.Add(grp);
                         }
                     });
 
                 // cache the results                
-                var UseCache2 = Utility.Shared.UseCaching;
                 // The fresh list overwrites the cache only when UseCaching is true.
-                if (UseCache2)
+                if (Utility.Shared.UseCaching)
                 {
-                    Utility.SaveCache<List<FbGroup>>("megroups", data2);
+                    Utility.SaveCache<List<FbGroup>>("megroups", groups);
                 }
 
                 this.IsLoading = false;

@@ -123,19 +123,17 @@ namespace GroupsForWp7.ViewModels
                         NotifyPropertyChanged("HasMoreComments");
                     }
                     var data = res["data"] as List<object>;
-                    var data2 = new List<FbPost>();
+                    var comments = new List<FbPost>();
                     foreach (var item in data)
                     {
-                        var d = item as IDictionary<string, object>;
-                        var e = FbPost.FromData(d);
-                        data2.Add(e);
+                        comments.Add(FbPost.FromData(item as IDictionary<string, object>));
                     }
-                    data2.Sort((a,b)=> Nullable.Compare(a.CreatedTime, b.CreatedTime));
+                    comments.Sort((a,b)=> Nullable.Compare(a.CreatedTime, b.CreatedTime));
                     Dispatcher.BeginInvoke(() =>
                         {
                             // Every load replaces the comments, so each shows once.
                             this.Comments.Clear();
-                            foreach (var item in data2)
+                            foreach (var item in comments)
                             {
                                 this.Comments.Add(item);
                             }
@@ -149,7 +147,7 @@ namespace GroupsForWp7.ViewModels
 
 					// More than 12 comments raises a change for "ScrollListViewToEnd", which lets
 					// the view scroll to the newest comment.
-					if (data2.Count > 12)
+					if (comments.Count > 12)
 					{
 						NotifyPropertyChanged("ScrollListViewToEnd");
 					}

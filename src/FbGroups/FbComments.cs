@@ -11,14 +11,14 @@ namespace FbGroups
 		public static new FbComments FromData(IDictionary<string, object> data)
 		{
 			// Parse the data
-			var postObjects = new FbComments();
-			postObjects.ParseData(data);
+			var ret = new FbComments();
+			ret.ParseData(data);
 
 			// Parse count
-			postObjects.Count = data.GetInt32("count", 0);
+			ret.Count = data.GetInt32("count", 0);
 
 			// Create Comments Collection
-			postObjects.Comments = new List<FbPost>();
+			ret.Comments = new List<FbPost>();
 
 			// Check for comments
 			if (data.ContainsKey("data"))
@@ -33,11 +33,11 @@ namespace FbGroups
 					// Parse comment object and add
 					FbPost comment =
 						FbPost.FromData((IDictionary<string, object>)d);
-					postObjects.Comments.Add(comment);
+					ret.Comments.Add(comment);
 				}
 			}
 
-			return postObjects;
+			return ret;
 		}
 	}
 }

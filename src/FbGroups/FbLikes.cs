@@ -11,18 +11,18 @@ namespace FbGroups
 		public static FbLikes FromData(IDictionary<string, object> data)
 		{
 			// Parse the data
-			var postObjects = new FbLikes();
-			postObjects.ParseData(data);
+			var ret = new FbLikes();
+			ret.ParseData(data);
 
 			// Parse count
 			if (data.ContainsKey("count"))
 			{
 				// The count stays 0 when the key is absent or cannot be parsed.
-				postObjects.Count = (int)data.GetInt32("count", 0);
+				ret.Count = data.GetInt32("count", 0);
 			}
 
 			// Create Likes Collection
-			postObjects.Likes = new List<FbUser>();
+			ret.Likes = new List<FbUser>();
 
 			// Check for likes
 			if (data.ContainsKey("data"))
@@ -37,11 +37,11 @@ namespace FbGroups
 					// Parse user object and add
 					FbUser like =
 						FbUser.FromData((IDictionary<string, object>)d);
-					postObjects.Likes.Add(like);
+					ret.Likes.Add(like);
 				}
 			}
 
-			return postObjects;
+			return ret;
 		}
 	}
 }

@@ -168,8 +168,8 @@ namespace FbGroups
 
             if (data.ContainsKey("to"))
             {
-                var obj = data.GetObject("to").GetObjectList("data");
-                foreach (var item in obj)
+                var recipients = data.GetObject("to").GetObjectList("data");
+                foreach (var item in recipients)
                 {
                     // Recipients for which FbUser.FromData returns null are skipped.
                     var to = FbUser.FromData(item.GetFbObject());
@@ -236,18 +236,18 @@ namespace FbGroups
                 }
                 catch
                 {
-                    int x = 0;
-                    Int32.TryParse(data["likes"].ToString(), out x);
+                    int count = 0;
+                    Int32.TryParse(data["likes"].ToString(), out count);
                     ret.Likes = new FbLikes();
                     ret.Likes.Likes = new List<FbUser>();
-                    ret.Likes.Count = x;
+                    ret.Likes.Count = count;
                 }
             }
 
             if (data.ContainsKey("actions"))
             {
-                var obj = data.GetObjectList("actions");
-                foreach (var item in obj)
+                var actions = data.GetObjectList("actions");
+                foreach (var item in actions)
                 {
                     var action = FbAction.FromData(item.GetFbObject());
                     if (action != null)

@@ -11,13 +11,13 @@ namespace FbGroups
 		public static new FbTag FromData(IDictionary<string, object> data)
 		{
 			// Parse the data
-			var postObjects = new FbTag();
-			postObjects.ParseData(data);
+			var ret = new FbTag();
+			ret.ParseData(data);
 
 			// Parse offset and length
-			postObjects.Offset = data.GetInt32("offset", 0);
-			postObjects.Length = data.GetInt32("length", 0);
-			return postObjects;
+			ret.Offset = data.GetInt32("offset", 0);
+			ret.Length = data.GetInt32("length", 0);
+			return ret;
 		}
 	}
 }

@@ -18,9 +18,9 @@ namespace FbGroups
 		public static new FbUser FromData(IDictionary<string, object> data)
 		{
 			// Parse the data
-			var postObject = new FbUser();
-			postObject.ParseData(data);
-			return postObject;
+			var ret = new FbUser();
+			ret.ParseData(data);
+			return ret;
 		}
 	}
 }

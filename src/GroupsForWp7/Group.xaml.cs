@@ -44,7 +44,7 @@ namespace GroupsForWp7
 			}
 
 			// The id is required and the title is optional, falling back to "FB GROUPS".
-			string id = NavigationContext.QueryString["id"].ToString();
+			string id = NavigationContext.QueryString["id"];
 
 			// Create
 			viewModel = new GroupViewModel(this.Dispatcher, id, title);
@@ -143,7 +143,7 @@ namespace GroupsForWp7
 					Fb.Shared.Post(viewModel.Id + "/feed", data, ae =>
 						{
 							// Force new feed
-							var result = ae.GetResultData();
+							ae.GetResultData();
 
 							// Get the results
 							viewModel.Load();
@@ -181,8 +181,8 @@ namespace GroupsForWp7
 
 		private void FbPost_Picture_Tap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
 		{
-			var i = sender as Image;
-			var post = i.Tag as FbPost;
+			var image = sender as Image;
+			var post = image.Tag as FbPost;
 			// Setting Handled stops the tap from also triggering the list's ItemTap navigation.
 			handleItemTap(post);
 			e.Handled = true;
@@ -203,8 +203,8 @@ namespace GroupsForWp7
 
 		private void FbPost_TextBlock_Tap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
 		{
-			var i = sender as TextBlock;
-			var post = i.Tag as FbPost;
+			var textBlock = sender as TextBlock;
+			var post = textBlock.Tag as FbPost;
 			handleItemTap(post);
 			e.Handled = true;
 		}

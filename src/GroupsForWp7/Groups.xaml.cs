@@ -39,8 +39,8 @@ namespace GroupsForWp7
             // "settings" selects the first pivot item.
             if (NavigationContext.QueryString.ContainsKey("page"))
             {
-                string type = NavigationContext.QueryString["page"].ToString();
-                if (type.Equals("settings", StringComparison.OrdinalIgnoreCase))
+                string page = NavigationContext.QueryString["page"];
+                if (page.Equals("settings", StringComparison.OrdinalIgnoreCase))
                 {
                     pivotPage.SelectedIndex = 1;
                 }

@@ -46,26 +46,25 @@ namespace GroupsForWp7
                                "user_location", "user_birthday", "user_videos" };
             // A placeholder value; the OAuth dialog only accepts a real app ID registered for this
             // redirect URI.
-            string AppID = "YOUR_FACEBOOK_APP_ID";
+            string appId = "YOUR_FACEBOOK_APP_ID";
             string display = "wap";
             if (this.NavigationContext.QueryString.ContainsKey("redirect"))
             {
                 // The page that sent the user here passes its own address URL-encoded, so it is
                 // decoded before later use as a navigation target.
-                redirect = HttpUtility.UrlDecode(this.NavigationContext.QueryString["redirect"].ToString());
+                redirect = HttpUtility.UrlDecode(this.NavigationContext.QueryString["redirect"]);
             }
             string allperms = string.Join(",", perms);
             // type=user_agent asks for the token in the URL fragment after '#', which is why
             // wbLogin_Navigated parses the text after '#' rather than the query string.
-            var url = (string.Format("https://www.facebook.com/dialog/oauth?client_id={0}&redirect_uri={1}&display={2}&type=user_agent&scope={3}",
-                                          AppID, "http://redirect.example", display.ToString().ToLower(), allperms.TrimEnd(',')));
+            var url = string.Format("https://www.facebook.com/dialog/oauth?client_id={0}&redirect_uri={1}&display={2}&type=user_agent&scope={3}",
+                                          appId, "http://redirect.example", display.ToLower(), allperms.TrimEnd(','));
             this.wbLogin.Navigate(new Uri(url));
         }
 
         private void wbLogin_Navigating(object sender, NavigatingEventArgs e)
         {
             this.viewModel.ChangePageLoading(true);
-            string url = e.Uri.ToString();
         }
 
         private void wbLogin_NavigationFailed(object sender, NavigationFailedEventArgs e)

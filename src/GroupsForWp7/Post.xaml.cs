@@ -31,7 +31,7 @@ namespace GroupsForWp7
                 NavigationService.Navigate(new Uri("/Groups.xaml", UriKind.Relative));
                 return;
             }
-            string id = NavigationContext.QueryString["id"].ToString();
+            string id = NavigationContext.QueryString["id"];
             // The application title is the fallback when no title is passed in the query string.
             string title = "FB GROUPS";
             if (NavigationContext.QueryString.ContainsKey("title"))
@@ -56,8 +56,8 @@ namespace GroupsForWp7
 		/// </summary>
 		private void FbPost_Picture_Tap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
 		{
-			Image tb = sender as Image;
-			FbPost post = tb.Tag as FbPost;
+			Image image = sender as Image;
+			FbPost post = image.Tag as FbPost;
 			handleItemTap(post);
 			e.Handled = true;
 		}
@@ -78,8 +78,8 @@ namespace GroupsForWp7
 
 		private void FbPost_TextBlock_Tap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
 		{
-			TextBlock tb = sender as TextBlock;
-			FbPost post = tb.Tag as FbPost;
+			TextBlock textBlock = sender as TextBlock;
+			FbPost post = textBlock.Tag as FbPost;
 			handleItemTap(post);
 			e.Handled = true;
 		}

@@ -19,8 +19,8 @@ namespace GroupsForWp7
 
 		private void FbPost_Picture_Tap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
 		{
-			Image tb = sender as Image;
-			FbPost post = tb.Tag as FbPost;
+			Image image = sender as Image;
+			FbPost post = image.Tag as FbPost;
 			handleItemTap(post);
 			e.Handled = true;
 		}
@@ -39,8 +39,8 @@ namespace GroupsForWp7
 
 		private void FbPost_TextBlock_Tap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
 		{
-			TextBlock tb = sender as TextBlock;
-			FbPost post = tb.Tag as FbPost;
+			TextBlock textBlock = sender as TextBlock;
+			FbPost post = textBlock.Tag as FbPost;
 			handleItemTap(post);
 			e.Handled = true;
 		}        

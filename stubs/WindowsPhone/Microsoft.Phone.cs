@@ -108,10 +108,7 @@ namespace System.Windows.Navigation
         public Uri Uri { get; private set; }
     }
 
-    public class NavigationFailedEventArgs : EventArgs
-    {
-        public Uri Uri { get; internal set; }
-    }
+    public class NavigationFailedEventArgs : EventArgs { }
 
     public class NavigationContext
     {
@@ -225,7 +222,7 @@ namespace Microsoft.Phone.Controls
             var resource = "/" + app.GetName().Name + ";component" + parts[0];
             if (!app.GetManifestResourceNames().Contains(resource))
             {
-                if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs { Uri = source });
+                if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
                 return;
             }
             var className = XamlReader.ClassOf(app, resource);
@@ -296,7 +293,7 @@ namespace Microsoft.Phone.Controls
                 Waiting = answer;
                 if (page == null)
                 {
-                    if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs { Uri = uri });
+                    if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
                 }
                 else if (Navigated != null) Navigated(this, new NavigationEventArgs(uri));
             });
